@@ -10,7 +10,7 @@ namespace KNmRcuvaBD
     [ComVisible(true)]
 	public interface IAppServerFacade
 	{
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String host, String port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -34,8 +34,8 @@ namespace KNmRcuvaBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
 		public KNmRcuva()
 		{ }
@@ -43,7 +43,7 @@ namespace KNmRcuvaBD
         #region InicializarServer
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -51,11 +51,11 @@ namespace KNmRcuvaBD
         }
         #endregion
 
-        public void Set_Appserver(String valueA, String valueB)
+        public void Set_Appserver(String host, String port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = (new KactusDiscovery.ServiceWrapper<IKNmRcuvaWCF>(valueA, valueB)).Channel;
+            g_host = host;
+            g_port = port;
+            com = new KactusDiscovery.ServiceWrapper<IKNmRcuvaWCF>(host, port).Channel;
         }
 
         #region IAppServer Members
