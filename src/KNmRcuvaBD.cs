@@ -500,10 +500,10 @@ namespace KNmRcuvaBD
         {
             try
             {
-                object[] arrrDatIn = (object[])pDataIn;
-                object[] pDataOUT;
-                object obj_ret = com.DiasTrabajados(arrrDatIn, out pDataOUT);
-                pDataOut = pDataOUT;
+                object[] arrDatIn = (object[])pDataIn;
+                object[] arrDatOut;
+                object obj_ret = com.DiasTrabajados(arrDatIn, out arrDatOut);
+                pDataOut = arrDatOut;
                 return obj_ret;
             }
 			catch (FaultException e)
