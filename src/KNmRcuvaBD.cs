@@ -143,8 +143,7 @@ namespace KNmRcuvaBD
             if (!(Data is System.DBNull)) temData = (object[])Data;
             else
             {
-                Object[] a = { "" };
-                temData = a;
+                temData = new Object[] { "" };
             } 
 
             try { return com.AS_DataRequest(ProviderName, temData); }
@@ -302,8 +301,7 @@ namespace KNmRcuvaBD
 
             if (pDataIN is System.DBNull)
             {
-                Object[] a = { "" };
-                arrDatIn = a;
+                arrDatIn = new Object[] { "" };
             }
             else arrDatIn = (Object[])pDataIN;
             
